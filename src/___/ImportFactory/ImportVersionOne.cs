@@ -5,7 +5,6 @@ using Galrarix.Data;
 using MdImportDB;
 using MdImportDB.BLL;
 using MdImportDB.DAL;
-using Galrarix.SqlBuilder.V1.Builder;
 
 namespace ImportFactory
 {
@@ -51,7 +50,7 @@ namespace ImportFactory
 
             //解压压缩包
             string strRoot = AppDomain.CurrentDomain.BaseDirectory;
-            string strSourcePath = strRoot + "OldPath\\";
+            string strSourcePath = strRoot + "OldPath/";
             if (!Directory.Exists(strSourcePath))
             { Directory.CreateDirectory(strSourcePath); }
             else
@@ -83,7 +82,7 @@ namespace ImportFactory
 
                     foreach (FileInfo fileName in tempList)
                     {
-                        fileName.MoveTo(fileName.DirectoryName + "\\p" + tempName + fileName.Extension);
+                        fileName.MoveTo(fileName.DirectoryName + "/p" + tempName + fileName.Extension);
                     }
                 }
             }

@@ -3,11 +3,6 @@ using Galrarix.Data;
 using System.IO;
 using Galrarix.B;
 using System.Security.Cryptography;
-using Galrarix.ObjectModel;
-using Galrarix.BLL;
-using Galrarix.SqlBuilder.V1;
-using Galrarix.SqlBuilder.V1.MSsql;
-using System.Data.SqlClient;
 using Galrarix.B.V2;
 using MdImportDB;
 using ICSharpCode.SharpZipLib.Zip;
@@ -82,7 +77,7 @@ namespace ImportFactory
             try
             {
                 FastZip fastZip = new FastZip();
-                strSourcePath += "VersionTemp\\";
+                strSourcePath += "VersionTemp/";
                 if (!Directory.Exists(strSourcePath))
                 { 
                     Directory.CreateDirectory(strSourcePath); 
@@ -92,7 +87,7 @@ namespace ImportFactory
                 {
                     File.Delete(file);
                 }
-                fastZip.ExtractEntry(strZipPath, "version.txt", strSourcePath);
+                fastZip.ExtractZip(strZipPath, strSourcePath, @"^version\.txt$");
                 if (File.Exists(file))
                 {
                     string[] str = File.ReadAllLines(file);
