@@ -26,8 +26,6 @@ namespace ImportFactory
         /// <param name="strSourcePath"></param>
         public void InitialLocalConKey(string strSourcePath,string strObjId,bool isProduct)
         {
-            string strFileName = "";
-            strFileName = string.Format("{0}.db",strObjId);
             string con = DataConn.GetSingle("", strSourcePath, "123456");
 
             ConnectionManager.Delete(ConnectKey);
@@ -64,7 +62,7 @@ namespace ImportFactory
                 ImportProcessEvent("正在解压模型包...",5);
             }
 
-            ZipClass.UnZip(strZipPath, strSourcePath, 1,new ZipClass.SetProgressDelegate(SetZipProcess));
+            ZipClass.UnZip(strZipPath, strSourcePath, 1,SetZipProcess);
 
             //本地配件库连接字符串
             ConnectionManager.Add(ConnectTarget, strCon);
@@ -77,7 +75,7 @@ namespace ImportFactory
                 DirectoryInfo[] pkgMx = d.GetDirectories("mx", SearchOption.AllDirectories);
                 foreach (DirectoryInfo item in pkgMx)
                 {
-                    string tempName = item.Parent.Name; ;//新文件名
+                    string tempName = item.Parent.Name;//新文件名
                     FileInfo[] tempList = item.GetFiles();
 
                     foreach (FileInfo fileName in tempList)

@@ -35,13 +35,13 @@ namespace ImportFactory
             if (ver == 1)
             {
                 ImportVersionOne port = new ImportVersionOne();
-                port.ImportProcessEvent += new ImportProecessEventHandle(VerOne_ImportProcessEvent);
+                port.ImportProcessEvent += VerOne_ImportProcessEvent;
                 port.ImportData(strZip, strCon, version);
             }
             else if (ver == 2)
             {
                 ImportPort port = new ImportPort();
-                port.ImportProcessEvent += new ImportProecessEventHandle(ImPort_ImportProcessEvent);
+                port.ImportProcessEvent += ImPort_ImportProcessEvent;
                 port.ExecImport(strCon, strZip, version);
             }
             else
