@@ -42,9 +42,9 @@ namespace ImportFactory
             //匹配另外部分的进度
             int maxInt = ZipClass.GetMaximum(strZipPath);
             if (maxInt > 20)
-                pSize = maxInt / 20;
+                filesPerStep = maxInt / 20;
             else
-                pSize = 1;
+                filesPerStep = 1;
 
             //解压压缩包
             string strRoot = AppDomain.CurrentDomain.BaseDirectory;
@@ -78,9 +78,9 @@ namespace ImportFactory
                     string tempName = item.Parent.Name;//新文件名
                     FileInfo[] tempList = item.GetFiles();
 
-                    foreach (FileInfo fileName in tempList)
+                    foreach (FileInfo file in tempList)
                     {
-                        fileName.MoveTo(fileName.DirectoryName + "/p" + tempName + fileName.Extension);
+                        file.MoveTo(file.DirectoryName + "/p" + tempName + file.Extension);
                     }
                 }
             }
@@ -121,10 +121,10 @@ namespace ImportFactory
                 {
                     ImportProcessEvent("导入产品分类数据...", 30);
                 }
-                ImportPkgClass cLs = new ImportPkgClass();
+                ImportPkgClass cls = new ImportPkgClass();
                 DataTable productList = ProductBLL.GetAllObj(ConnectTarget);
-                cLs.ConnectKey = ConnectKey;
-                cLs.ImportPkgCls(0, productList,ConnectTarget);
+                cls.ConnectKey = ConnectKey;
+                cls.ImportPkgCls(0, productList,ConnectTarget);
                 #endregion
 
                 #region 导入企业分类扩展信息
@@ -233,8 +233,8 @@ namespace ImportFactory
         {
             if (ImportProcessEvent != null)
             {
-                maxSize++;
-                if (maxSize == pSize)
+                fileCount++;
+                if (fileCount == filesPerStep)
                 {
                     if (ProcessNumber < 20)
                     {
@@ -245,15 +245,15 @@ namespace ImportFactory
                         ProcessNumber = 20;
                     }
                     ImportProcessEvent("正在解压文件...", ProcessNumber);
-                    maxSize = 0;
+                    fileCount = 0;
                 }
             }
         }
 
         #region 辅助
 
-        private int maxSize = 0;
-        private int pSize = 1;
+        private int fileCount = 0;
+        private int filesPerStep = 1;
 
         //开始进度
         private int ProcessNumber = 3;
